@@ -75,10 +75,10 @@ internal partial class Module1 {
 	/// reader must pass them through DecodePointer first, as _atexit_helper does.
 	/// </summary>
 	[FixedAddressValueType]
-	internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+	internal static unsafe void** __onexitbegin_app_domain;
 
 	[FixedAddressValueType]
-	internal static unsafe delegate*<void>* __onexitend_app_domain;
+	internal static unsafe void** __onexitend_app_domain;
 
 	/// <summary>
 	/// Raw GCHandle value for the global lock object, or null. GetLockHandle turns it back into a
@@ -115,7 +115,7 @@ internal partial class Module1 {
 	/// ThisCall imports pass the native object they work on as their first parameter, which is why
 	/// each string helper below takes the string pointer first.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAssign", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringAssign(g* p0, char* p1);
@@ -124,33 +124,33 @@ internal partial class Module1 {
 	/// Supplies the string manager that the StringConstruct and SimpleStringConstruct overloads
 	/// take as their last argument.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxGetStringManager", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe IAtlStringMgr* AfxGetStringManager();
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringConstruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe ag* SimpleStringConstruct(ag* p0, IAtlStringMgr* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringDestruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void SimpleStringDestruct(
 		ag* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringDestruct", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void StringDestruct(g* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAssignString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringAssign(g* p0, g* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringGetString", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe char* SimpleStringGetString(ag* p0);
@@ -159,23 +159,23 @@ internal partial class Module1 {
 	/// U1 makes the return a one-byte native bool; the default four-byte BOOL marshalling would
 	/// read the wrong width.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringIsEmpty", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static extern unsafe bool SimpleStringIsEmpty(ag* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "DeleteArray", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void DeleteArray(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "delete", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void delete(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxGetModuleState", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe AFX_MODULE_STATE* AfxGetModuleState();
@@ -184,38 +184,38 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe HINSTANCE__* GetModuleInstance();
 
-	[DllImport("", CallingConvention = 
-		CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = 
+		CallingConvention.ThisCall, EntryPoint = "StringCompare", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int StringCompare(g* p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringFind", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int StringFind(g* p0, char* p1, int p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringLeft", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringLeft(g* p0, g* p1, int p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringRight", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringRight(g* p0, g* p1, int p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringLoadString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int StringLoadString(g* p0, HINSTANCE__* p1, uint p2, ushort p3);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructTextMgr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe g* StringConstruct(g* p0, char* p1, IAtlStringMgr* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "AllocateArray", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void* AllocateArray(uint p0);
@@ -224,37 +224,38 @@ internal partial class Module1 {
 	/// Returned as one UTF-16 code unit, so PathIsRoot can compare it directly with character
 	/// literals.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringGetAt", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U2)]
 	internal static extern unsafe char SimpleStringGetAt(ag* p0, int p1);
 
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "_com_issue_error", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _com_issue_error(int p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringReleaseBuffer", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void SimpleStringReleaseBuffer(ag* p0, int p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "FindClose", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int FindClose(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "FindFirstFileW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* FindFirstFileW(char* p0, _WIN32_FIND_DATAW* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "PathIsUNCW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int PathIsUNCW(char* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructTextLengthMgr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe g* StringConstruct(
@@ -267,60 +268,60 @@ internal partial class Module1 {
 	/// ReleaseDC, GetDeviceCaps and GetDC are used together in StorageInitAuthPanel, where each
 	/// device context is released right after one capability read.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "ReleaseDC", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int ReleaseDC(HWND__* p0, HDC__* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "GetDeviceCaps", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int GetDeviceCaps(HDC__* p0, int p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "GetDC", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe HDC__* GetDC(HWND__* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "DeleteFileW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int DeleteFileW(char* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "PathMatchSpecW", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int PathMatchSpecW(
 		char* p0, 
 		char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "PathRemoveFileSpecW", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int PathRemoveFileSpecW(
 		char* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAsSimpleString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe aw* StringAsSimpleString(g* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructMgr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe g* StringConstruct(g* p0, IAtlStringMgr* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringPreallocate", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void SimpleStringPreallocate(ag* p0, int p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcsnlen", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe uint wcsnlen(char* p0, uint p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAppend", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringAppend(g* p0, char* p1);
@@ -329,7 +330,7 @@ internal partial class Module1 {
 	/// Char overloads are marshalled as U2 so each passes exactly one UTF-16 code unit to the
 	/// native side.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringFindChar", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int StringFind(
@@ -337,7 +338,7 @@ internal partial class Module1 {
 		[MarshalAs(UnmanagedType.U2)] char p1, 
 		int p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringReplace", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int StringReplace(
@@ -345,85 +346,87 @@ internal partial class Module1 {
 		[MarshalAs(UnmanagedType.U2)] char p1, 
 		[MarshalAs(UnmanagedType.U2)] char p2);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "InternetSetOptionW", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int InternetSetOptionW(void* p0, uint p1, void* p2, uint p3);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe g* StringConstruct(g* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxGetLangId", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern ushort AfxGetLangId();
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxThrowInvalidArgException", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern void AfxThrowInvalidArgException();
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringEmpty", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void SimpleStringEmpty(ag* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringGetLength", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int SimpleStringGetLength(ag* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringGetBuffer", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe char* SimpleStringGetBuffer(ag* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringGetBufferOfLength", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe char* SimpleStringGetBufferOfLength(ag* p0, int p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructText", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringConstruct(g* p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxThrowMemoryException", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern void AfxThrowMemoryException();
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxThrowOleException", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void AfxThrowOleException(int p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "memcpy_s", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int memcpy_s(void* p0, uint p1, void* p2, uint p3);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringConstruct(g* p0, g* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "new", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* @new(uint p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAssignAnsi", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe g* StringAssign(g* p0, sbyte* p1);
 
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "AtlComModuleConstruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe CAtlComModule* AtlComModuleConstruct(CAtlComModule* p0);
 
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "AtlComModuleDestruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void AtlComModuleDestruct(CAtlComModule* p0);
@@ -432,77 +435,77 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void AtlComModuleTerm(CAtlComModule* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "LocaleIdConstruct", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe locale.id* LocaleIdConstruct(locale.id* p0, uint p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "LocalFree", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void* LocalFree(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxQueryExceptionSize", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern int __CxxQueryExceptionSize();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxDetectRethrow", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int __CxxDetectRethrow(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "_CxxThrowException", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxUnregisterExceptionObject", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxExceptionFilter", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxRegisterExceptionObject", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void free(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "memmove", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void* memmove(void* p0, void* p1, uint p2);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "ThrowLengthError", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void ThrowLengthError(sbyte* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "ThrowOutOfRange", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe void ThrowOutOfRange(sbyte* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "ThrowBadAlloc", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void ThrowBadAlloc();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetSystemErrorText", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe sbyte* GetSystemErrorText(int p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetGenericErrorText", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe sbyte* GetGenericErrorText(int p0);
@@ -511,7 +514,7 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* _getFiberPtrId();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_amsg_exit", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern void _amsg_exit(int p0);
@@ -520,22 +523,22 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void __security_init_cookie();
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "Sleep", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void Sleep(uint p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_cexit", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern void _cexit();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__FrameUnwindFilter", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "terminate", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void terminate();
@@ -1541,16 +1544,17 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Sets up a scoped write buffer over str. Bytes 0 to 3 keep str, bytes 8 to 11 keep the length
-	/// used on release (-1 when flag bit 1 is set, else nMinLength), and bytes 4 to 7 keep the
-	/// writable pointer from sp when flag bit 2 is set or from StringPrepareWrite otherwise.
+	/// Sets up a scoped write buffer over str. The first pointer-sized slot keeps str, the third
+	/// keeps the length used on release (-1 when flag bit 1 is set, else nMinLength), and the
+	/// second keeps the writable pointer from sp when flag bit 2 is set or from StringPrepareWrite
+	/// otherwise.
 	/// </summary>
 	internal static unsafe av* StringBufferConstruct(av* p, aw* str, int nMinLength, uint dwFlags)
 	{
 		*(aw**)p = str;
-		*(char**)((byte*)p + 4) = null;
-		*(int*)((byte*)p + 8) = ((dwFlags & 1U) != 0U) ? (-1) : nMinLength;
-		*(char**)((byte*)p + 4) = ((dwFlags & 2U) != 0U) ? sp(str, nMinLength) : StringPrepareWrite(str, nMinLength);
+		*(char**)((byte*)p + sizeof(void*)) = null;
+		*(int*)((byte*)p + 2 * sizeof(void*)) = ((dwFlags & 1U) != 0U) ? (-1) : nMinLength;
+		*(char**)((byte*)p + sizeof(void*)) = ((dwFlags & 2U) != 0U) ? sp(str, nMinLength) : StringPrepareWrite(str, nMinLength);
 		return p;
 	}
 
@@ -1560,7 +1564,7 @@ internal partial class Module1 {
 	/// </summary>
 	internal static unsafe void StringBufferDestruct(av* p)
 	{
-		sw(*(aw**)p, *(int*)((byte*)p + 8));
+		sw(*(aw**)p, *(int*)((byte*)p + 2 * sizeof(void*)));
 	}
 
 	/// <summary>
@@ -2514,7 +2518,7 @@ internal partial class Module1 {
 	/// out-of-memory failure.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
+	internal static unsafe int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, void*** __ponexitend_e, void*** __ponexitbegin_e)
 	{
 		bool flag = true;
 		int num2;
@@ -2536,8 +2540,8 @@ internal partial class Module1 {
 				{
 					// Both list ends are stored encoded and decoded here; num3 is the used length
 					// in bytes, four per entry.
-					delegate*<void>* ptr3 = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
-					delegate*<void>* ptr = (delegate*<void>*)DecodePointer(*__ponexitend_e);
+					void** ptr3 = (void**)DecodePointer(*__ponexitbegin_e);
+					void** ptr = (void**)DecodePointer(*__ponexitend_e);
 					int num3 = (int)((byte*)ptr - (byte*)ptr3);
 					// Grows once the number of used entries reaches the recorded size.
 					bool flag4 = *__pexit_list_size - 1U < (uint)(num3 >> 2);
@@ -2566,8 +2570,8 @@ internal partial class Module1 {
 							// The end pointer is rebuilt from the saved byte offset, because
 							// ReAllocHGlobal may move the block and leave the old pointers
 							// invalid.
-							ptr = (delegate*<void>*)((byte*)value.ToPointer() + num3);
-							ptr3 = (delegate*<void>*)value.ToPointer();
+							ptr = (void**)((byte*)value.ToPointer() + num3);
+							ptr3 = (void**)value.ToPointer();
 							num = *__pexit_list_size;
 							bool flag6 = 512U < num;
 							uint num5;
@@ -2588,18 +2592,18 @@ internal partial class Module1 {
 							IntPtr intPtr5 = new IntPtr((int)(*__pexit_list_size * 4U + 8U));
 							IntPtr intPtr6 = new IntPtr((void*)ptr3);
 							IntPtr value2 = Marshal.ReAllocHGlobal(intPtr6, intPtr5);
-							ptr = (delegate*<void>*)((byte*)value2.ToPointer() + ((byte*)ptr - (byte*)ptr3));
-							ptr3 = (delegate*<void>*)value2.ToPointer();
+							ptr = (void**)((byte*)value2.ToPointer() + ((byte*)ptr - (byte*)ptr3));
+							ptr3 = (void**)value2.ToPointer();
 							*__pexit_list_size = *__pexit_list_size + 4U;
 						}
 					}
-					*ptr = func;
+					*ptr = (void*)func;
 					// With func stored at the old end, the end moves forward one entry, and both
 					// ends are then encoded again and written back.
 					ptr++;
 					ptr2 = func;
-					*__ponexitbegin_e = (delegate*<void>*)EncodePointer(ptr3);
-					*__ponexitend_e = (delegate*<void>*)EncodePointer(ptr);
+					*__ponexitbegin_e = (void**)EncodePointer(ptr3);
+					*__ponexitend_e = (void**)EncodePointer(ptr);
 				}
 				catch (OutOfMemoryException)
 				{
@@ -2641,7 +2645,7 @@ internal partial class Module1 {
 		if (flag2)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			nk = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			nk = (void**)EncodePointer(intPtr.ToPointer());
 			nl = nk;
 			nj = 32U;
 			num = 1;
@@ -2663,7 +2667,7 @@ internal partial class Module1 {
 		if (flag2)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitbegin_app_domain = (void**)EncodePointer(intPtr.ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32U;
 		}
