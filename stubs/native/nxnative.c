@@ -146,11 +146,14 @@ uint32_t *StringAssign(uint32_t *s, const wchar *source)
 		length++;
 	wchar *text = text_of(s);
 	if (data_of(text)->references > 1 || data_of(text)->allocated < length) {
+		wchar *copy = allocate_text(length);
+		memcpy(copy, source, (size_t)length * sizeof(wchar));
 		release_text(text);
-		text = allocate_text(length);
-		*s = (uint32_t)(uintptr_t)text;
+		*s = (uint32_t)(uintptr_t)copy;
+		text = copy;
+	} else {
+		memmove(text, source, (size_t)length * sizeof(wchar));
 	}
-	memmove(text, source, (size_t)length * sizeof(wchar));
 	set_length(text, length);
 	return s;
 }

@@ -61,7 +61,8 @@ public unsafe class StringTests
 	{
 		char* destination = stackalloc char[4];
 		uint count;
-		fixed (char* pszSource = source)
+		string text = source;
+		fixed (char* pszSource = text)
 		{
 			Assert.Equal(result, Module1.StringCchCopyW(destination, 4, pszSource));
 			Assert.Equal(expected, new string(destination));

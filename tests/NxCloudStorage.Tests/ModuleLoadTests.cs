@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using Xunit;
 
@@ -47,7 +46,6 @@ public unsafe class ModuleLoadTests
 	/// </summary>
 	private static void Reload()
 	{
-		RuntimeHelpers.RunClassConstructor(typeof(Module1).TypeHandle);
 		Module1.DomainUnload(null, EventArgs.Empty);
 		typeof(Module1).TypeInitializer.Invoke(null, null);
 	}

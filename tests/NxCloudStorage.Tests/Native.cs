@@ -11,9 +11,7 @@ internal static unsafe class Native
 {
 	internal static readonly string[] ServiceFolders = { "Dropbox", "GoogleDrive", "SkyDrive", "Box", "HiDrive", "WebDav5", "WebDav6", "WebDav7", "WebDav8" };
 
-	private static readonly string Root = CreateRoot();
-
-	private static string CreateRoot()
+	static Native()
 	{
 		string root = Path.Combine(Path.GetTempPath(), "nxstub-" + Guid.NewGuid().ToString("N"));
 		foreach (string folder in ServiceFolders)
@@ -21,12 +19,10 @@ internal static unsafe class Native
 			Directory.CreateDirectory(Path.Combine(root, folder, folder));
 		}
 		Environment.SetEnvironmentVariable("NXSTUB_ROOT", root);
-		return root;
 	}
 
 	internal static CNxStorageBase* Create(tagNX_CLOUDSTORAGE service)
 	{
-		Assert.NotNull(Root);
 		void* handle;
 		Assert.Equal(0, Module1.NxCloudStorageCreate(service, &handle));
 		return (CNxStorageBase*)handle;
