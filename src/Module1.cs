@@ -2589,7 +2589,7 @@ internal partial class Module1 {
 						{
 							// If the larger growth runs out of memory, a smaller reallocation is
 							// tried instead.
-							IntPtr intPtr5 = new IntPtr((int)(*__pexit_list_size * 4U + 8U));
+							IntPtr intPtr5 = new IntPtr((int)(*__pexit_list_size * 4U + 16U));
 							IntPtr intPtr6 = new IntPtr((void*)ptr3);
 							IntPtr value2 = Marshal.ReAllocHGlobal(intPtr6, intPtr5);
 							ptr = (void**)((byte*)value2.ToPointer() + ((byte*)ptr - (byte*)ptr3));
