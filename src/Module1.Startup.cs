@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 
 using ATL;
+using CrtImplementationDetails;
 
 internal partial class Module1 {
 	/// <summary>
@@ -16,36 +17,36 @@ internal partial class Module1 {
 	/// DomainUnload and CleanupAfterFailure lower it.
 	/// </summary>
 	[FixedAddressValueType]
-	internal static int nc;
+	internal static int domainCount;
 
 	/// <summary>
-	/// Capacity in entries of the per-process at-exit list, and its begin (nk) and end (nl) in
-	/// EncodePointer form, as _initatexit_m sets them.
+	/// Capacity in entries of the per-process at-exit list, and its begin and end in EncodePointer
+	/// form, as _initatexit_m sets them.
 	/// </summary>
 	[FixedAddressValueType]
-	internal static uint nj;
+	internal static uint __exit_list_size_m;
 
 	[FixedAddressValueType]
-	internal static unsafe void** nk;
+	internal static unsafe void** __onexitbegin_m;
 
 	[FixedAddressValueType]
-	internal static unsafe void** nl;
+	internal static unsafe void** __onexitend_m;
 
 	/// <summary>
-	/// Per-process start-up done (mz), native start-up done (nb), native start-up done by this
-	/// start (nf) and native start-up initialized (na).
+	/// Per-process start-up done, native start-up done, native start-up done by this start and
+	/// native start-up initialized.
 	/// </summary>
 	[FixedAddressValueType]
-	internal static bool mz;
+	internal static bool perProcessDone;
 
 	[FixedAddressValueType]
-	internal static bool nb;
+	internal static bool nativeDone;
 
 	[FixedAddressValueType]
-	internal static bool nf;
+	internal static bool nativeDoneByStart;
 
 	[FixedAddressValueType]
-	internal static bool na;
+	internal static bool nativeInitialized;
 
 	[FixedAddressValueType]
 	internal static __enative_startup_state __native_startup_state;
@@ -57,8 +58,8 @@ internal partial class Module1 {
 	internal static uint __native_dllmain_reason = uint.MaxValue;
 
 	/// <summary>
-	/// The module's ATL COM block: constructed in the per-process stage, destroyed by vt from the
-	/// per-process at-exit list.
+	/// The module's ATL COM block: constructed in the per-process stage, destroyed by
+	/// DestroyAtlComModule from the per-process at-exit list.
 	/// </summary>
 	[FixedAddressValueType]
 	internal static CAtlComModule atlComModule;
@@ -70,7 +71,7 @@ internal partial class Module1 {
 	[SecuritySafeCritical]
 	static unsafe Module1()
 	{
-		b.LanguageSupport languageSupport;
+		LanguageSupport languageSupport;
 		LanguageSupportConstruct(&languageSupport);
 		try
 		{
@@ -88,35 +89,35 @@ internal partial class Module1 {
 	/// from Started to Completed, and registers DomainUnload.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void yd(b.LanguageSupport* p)
+	internal static unsafe void RunLoadSequence(LanguageSupport* p)
 	{
 		ResetDomainInitialized();
 		ResetDomainUninitialized();
-		ResetDomainFlag();
-		ResetInitStateA();
-		ResetInitStateB();
-		ResetInitStateC();
-		ResetInitStateD();
-		domainFlag = AppDomain.CurrentDomain.IsDefaultAppDomain();
+		ResetIsDefaultDomain();
+		ResetVtablesState();
+		ResetNativeState();
+		ResetPerProcessState();
+		ResetPerDomainState();
+		isDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
 		if (ShouldInitializeNative())
 		{
 			InitializeDefaultDomain(p);
 		}
 		// The vtables need no fix-up here.
-		initStateA = b.Progress.State.Started;
-		initStateA = b.Progress.State.Completed;
-		initStateB = b.Progress.State.Started;
-		if (xm() && __native_startup_state == __enative_startup_state.__uninitialized)
+		vtablesState = Progress.State.Started;
+		vtablesState = Progress.State.Completed;
+		nativeState = Progress.State.Started;
+		if (HasNativeStartup() && __native_startup_state == __enative_startup_state.__uninitialized)
 		{
 			__native_startup_state = __enative_startup_state.__initializing;
 			__native_startup_state = __enative_startup_state.__initialized;
-			nf = true;
-			nb = true;
-			na = true;
+			nativeDoneByStart = true;
+			nativeDone = true;
+			nativeInitialized = true;
 		}
-		initStateB = b.Progress.State.Completed;
-		initStateC = b.Progress.State.Started;
-		if (xl() && !mz)
+		nativeState = Progress.State.Completed;
+		perProcessState = Progress.State.Started;
+		if (HasPerProcessStartup() && !perProcessDone)
 		{
 			_initatexit_m();
 			fixed (CAtlComModule* module = &atlComModule)
@@ -124,27 +125,27 @@ internal partial class Module1 {
 				AtlComModuleConstruct(module);
 			}
 			RegisterExitHandler();
-			mz = true;
+			perProcessDone = true;
 		}
-		initStateC = b.Progress.State.Completed;
-		initStateD = b.Progress.State.Started;
+		perProcessState = Progress.State.Completed;
+		perDomainState = Progress.State.Started;
 		_initatexit_app_domain();
-		initStateD = b.Progress.State.Completed;
+		perDomainState = Progress.State.Completed;
 		domainInitialized = 1;
 		RegisterUnloadEvents(p);
 	}
 
 	/// <summary>
-	/// Whether the module has per-process (xl) and native (xm) start-up work; it has both.
+	/// Whether the module has per-process and native start-up work; it has both.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool xl()
+	internal static bool HasPerProcessStartup()
 	{
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool xm()
+	internal static bool HasNativeStartup()
 	{
 		return true;
 	}
@@ -153,7 +154,7 @@ internal partial class Module1 {
 	/// Runs KeepAliveCallback in the default domain, which is the current one.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void xp()
+	internal static unsafe void RunInDefaultDomain()
 	{
 		KeepAliveCallback(null);
 	}
@@ -163,9 +164,9 @@ internal partial class Module1 {
 	/// done.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void yg()
+	internal static unsafe void UninitializeDefaultDomain()
 	{
-		if (mz || nb)
+		if (perProcessDone || nativeDone)
 		{
 			NativeExitCallback(null);
 		}
@@ -177,7 +178,7 @@ internal partial class Module1 {
 	[SecurityCritical]
 	internal static unsafe void _exit_callback()
 	{
-		fixed (void*** begin = &nk, end = &nl)
+		fixed (void*** begin = &__onexitbegin_m, end = &__onexitend_m)
 		{
 			RunExitList(begin, end);
 		}
@@ -226,8 +227,8 @@ internal partial class Module1 {
 	[SecurityCritical]
 	internal static unsafe int _atexit_m(delegate*<void> func)
 	{
-		fixed (uint* size = &nj)
-		fixed (void*** end = &nl, begin = &nk)
+		fixed (uint* size = &__exit_list_size_m)
+		fixed (void*** end = &__onexitend_m, begin = &__onexitbegin_m)
 		{
 			return _atexit_helper(func, size, end, begin);
 		}
@@ -237,7 +238,7 @@ internal partial class Module1 {
 	/// Destroys the module's ATL COM block; RegisterExitHandler puts it on the per-process list.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void vt()
+	internal static unsafe void DestroyAtlComModule()
 	{
 		fixed (CAtlComModule* module = &atlComModule)
 		{
@@ -249,7 +250,7 @@ internal partial class Module1 {
 	/// Keeps value alive behind a new GCHandle whose value is stored in lockHandle.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void yt(object value)
+	internal static unsafe void AllocLockHandle(object value)
 	{
 		lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
 	}
@@ -258,7 +259,7 @@ internal partial class Module1 {
 	/// The lock object, or null when there is none.
 	/// </summary>
 	[SecuritySafeCritical]
-	internal static object yu()
+	internal static object GetLockObject()
 	{
 		ValueType handle = GetLockHandle();
 		return (handle == null) ? null : ((GCHandle)handle).Target;
@@ -268,7 +269,7 @@ internal partial class Module1 {
 	/// Frees the lock's handle and clears lockHandle, so IsLockInitialized gives false.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void yv()
+	internal static unsafe void FreeLockHandle()
 	{
 		((GCHandle)GetLockHandle()).Free();
 		lockHandle = null;

@@ -6,7 +6,7 @@
  * per-service native object, and the Storage* methods then read and write its connected flag, last
  * result and error strings at fixed byte offsets. The rest runs module startup and shutdown: a
  * reference-counted global lock guards encoded at-exit lists, LanguageSupportInitialize raises the
- * counter nc, and DomainUnload or CleanupAfterFailure lower it again.
+ * counter domainCount, and DomainUnload or CleanupAfterFailure lower it again.
  */
 using System.Runtime;
 using System.Runtime.InteropServices;
@@ -21,6 +21,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using ATL;
+using CrtImplementationDetails;
 using NxCloud.Authentication;
 using System.Text.RegularExpressions;
 using std;
@@ -42,13 +43,13 @@ internal partial class Module1 {
 	/// helpers write them.
 	/// </summary>
 	[FixedAddressValueType]
-	internal static b.Progress.State initStateA;
+	internal static Progress.State vtablesState;
 
 	[FixedAddressValueType]
-	internal static bool domainFlag;
+	internal static bool isDefaultDomain;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State initStateB;
+	internal static Progress.State nativeState;
 
 	/// <summary>
 	/// DomainUnload does nothing while this is 0, so a domain whose startup never completed skips
@@ -58,10 +59,10 @@ internal partial class Module1 {
 	internal static int domainInitialized;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State initStateC;
+	internal static Progress.State perProcessState;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State initStateD;
+	internal static Progress.State perDomainState;
 
 	/// <summary>
 	/// Capacity of the per-domain at-exit list counted in entries, not bytes;
@@ -82,14 +83,14 @@ internal partial class Module1 {
 
 	/// <summary>
 	/// Raw GCHandle value for the global lock object, or null. GetLockHandle turns it back into a
-	/// GCHandle, and SetLockObject clears it before handing the new object to yt.
+	/// GCHandle, and SetLockObject clears it before handing the new object to AllocLockHandle.
 	/// </summary>
 	[FixedAddressValueType]
 	internal static unsafe void* lockHandle;
 
 	/// <summary>
 	/// Number of AllocGlobalLock calls not yet matched by FreeGlobalLock; when ReleaseLockRef
-	/// brings it to 0 it calls yv.
+	/// brings it to 0 it calls FreeLockHandle.
 	/// </summary>
 	[FixedAddressValueType]
 	internal static int lockRefCount;
@@ -1923,11 +1924,11 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Registers vt on the list managed by _atexit_m.
+	/// Registers DestroyAtlComModule on the list managed by _atexit_m.
 	/// </summary>
 	internal static unsafe void RegisterExitHandler()
 	{
-		_atexit_m((delegate*<void>)(&vt));
+		_atexit_m((delegate*<void>)(&DestroyAtlComModule));
 	}
 
 	/// <summary>
@@ -2042,17 +2043,17 @@ internal partial class Module1 {
 	/// </summary>
 	internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
 	{
-		throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+		throw new ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 	}
 
 	internal static void ThrowModuleLoadException(string errorMessage)
 	{
-		throw new b.ModuleLoadException(errorMessage);
+		throw new ModuleLoadException(errorMessage);
 	}
 
 	internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
 	{
-		throw new b.ModuleLoadException(errorMessage, innerException);
+		throw new ModuleLoadException(errorMessage, innerException);
 	}
 
 	/// <summary>
@@ -2061,7 +2062,7 @@ internal partial class Module1 {
 	/// </summary>
 	internal static void RegisterModuleUninitializer(EventHandler handler)
 	{
-		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+		ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
 
 	/// <summary>
@@ -2083,21 +2084,22 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// True in either of two cases: xl() holds and mz is false, or xm() holds, nb is false and
+	/// True in either of two cases: HasPerProcessStartup() holds and perProcessDone is false, or
+	/// HasNativeStartup() holds, nativeDone is false and
 	/// native startup is still uninitialized.
 	/// </summary>
 	[SecuritySafeCritical]
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool ShouldInitializeNative()
 	{
-		bool flag = (xl() && !mz) || (xm() && !nb && __native_startup_state == __enative_startup_state.__uninitialized);
+		bool flag = (HasPerProcessStartup() && !perProcessDone) || (HasNativeStartup() && !nativeDone && __native_startup_state == __enative_startup_state.__uninitialized);
 		return flag;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsNativeInitialized()
 	{
-		return na;
+		return nativeInitialized;
 	}
 
 	/// <summary>
@@ -2114,40 +2116,41 @@ internal partial class Module1 {
 		domainUninitialized = 0;
 	}
 
-	internal static void ResetDomainFlag()
+	internal static void ResetIsDefaultDomain()
 	{
-		domainFlag = false;
+		isDefaultDomain = false;
 	}
 
-	internal static void ResetInitStateC()
+	internal static void ResetPerProcessState()
 	{
-		initStateC = b.Progress.State.NotStarted;
+		perProcessState = Progress.State.NotStarted;
 	}
 
-	internal static void ResetInitStateB()
+	internal static void ResetNativeState()
 	{
-		initStateB = b.Progress.State.NotStarted;
+		nativeState = Progress.State.NotStarted;
 	}
 
-	internal static void ResetInitStateD()
+	internal static void ResetPerDomainState()
 	{
-		initStateD = b.Progress.State.NotStarted;
+		perDomainState = Progress.State.NotStarted;
 	}
 
-	internal static void ResetInitStateA()
+	internal static void ResetVtablesState()
 	{
-		initStateA = b.Progress.State.NotStarted;
+		vtablesState = Progress.State.NotStarted;
 	}
 
 	/// <summary>
-	/// The message is updated before xp runs, so a load failure raised from that call reports this
+	/// The message is updated before RunInDefaultDomain runs, so a load failure raised from that
+	/// call reports this
 	/// stage.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe void InitializeDefaultDomain(b.LanguageSupport* p)
+	internal static unsafe void InitializeDefaultDomain(LanguageSupport* p)
 	{
 		SetMessage((cv*)p, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		xp();
+		RunInDefaultDomain();
 	}
 
 	/// <summary>
@@ -2156,7 +2159,7 @@ internal partial class Module1 {
 	/// </summary>
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal static unsafe void RegisterUnloadEvents(b.LanguageSupport* p)
+	internal static unsafe void RegisterUnloadEvents(LanguageSupport* p)
 	{
 		SetMessage((cv*)p, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterModuleUninitializer(new EventHandler(DomainUnload));
@@ -2169,30 +2172,32 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Runs the exit callback and resets startup state: mz and nb are cleared. When nf is set,
-	/// _cexit also runs, native startup returns to uninitialized and nf is cleared, which lets
+	/// Runs the exit callback and resets startup state: perProcessDone and nativeDone are cleared.
+	/// When nativeDoneByStart is set, _cexit also runs, native startup returns to uninitialized and
+	/// nativeDoneByStart is cleared, which lets
 	/// ShouldInitializeNative return true again later.
 	/// </summary>
 	[SecurityCritical]
 	internal static unsafe int NativeExitCallback(void* cookie)
 	{
 		_exit_callback();
-		mz = false;
-		bool flag = nf;
+		perProcessDone = false;
+		bool flag = nativeDoneByStart;
 		if (flag)
 		{
 			_cexit();
 			__native_startup_state = __enative_startup_state.__uninitialized;
-			nf = false;
+			nativeDoneByStart = false;
 		}
-		nb = false;
+		nativeDone = false;
 		return 0;
 	}
 
 	/// <summary>
 	/// Acts at most once per domain, and only if the domain finished initializing. The exchange
-	/// sets domainUninitialized to 1 and only a caller that saw 0 continues. It lowers nc by one,
-	/// runs the app-domain exit callback, and calls yg only when nc reached 0.
+	/// sets domainUninitialized to 1 and only a caller that saw 0 continues. It lowers domainCount
+	/// by one, runs the app-domain exit callback, and calls UninitializeDefaultDomain only when
+	/// domainCount reached 0.
 	/// </summary>
 	[PrePrepareMethod]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -2202,14 +2207,14 @@ internal partial class Module1 {
 		bool flag = domainInitialized != 0 && Interlocked.Exchange(ref domainUninitialized, 1) == 0;
 		if (flag)
 		{
-			// The zero test uses the value returned by this decrement, so later changes to nc do
-			// not alter the decision to call yg.
-			bool flag2 = 0 == Interlocked.Decrement(ref nc);
+			// The zero test uses the value returned by this decrement, so later changes to
+			// domainCount do not alter the decision to call UninitializeDefaultDomain.
+			bool flag2 = 0 == Interlocked.Decrement(ref domainCount);
 			RunAppExitCallback();
 			bool flag3 = flag2;
 			if (flag3)
 			{
-				yg();
+				UninitializeDefaultDomain();
 			}
 		}
 	}
@@ -2222,16 +2227,16 @@ internal partial class Module1 {
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal static unsafe void CleanupAfterFailure(b.LanguageSupport* p, Exception innerException)
+	internal static unsafe void CleanupAfterFailure(LanguageSupport* p, Exception innerException)
 	{
 		try
 		{
-			bool lastReference = 0 == Interlocked.Decrement(ref nc);
+			bool lastReference = 0 == Interlocked.Decrement(ref domainCount);
 			RunAppExitCallback();
 			bool flag = lastReference;
 			if (flag)
 			{
-				yg();
+				UninitializeDefaultDomain();
 			}
 		}
 		catch (Exception ex)
@@ -2249,20 +2254,21 @@ internal partial class Module1 {
 	/// work only between the two.
 	/// </summary>
 	[SecurityCritical]
-	internal static unsafe b.LanguageSupport* LanguageSupportConstruct(b.LanguageSupport* p)
+	internal static unsafe LanguageSupport* LanguageSupportConstruct(LanguageSupport* p)
 	{
 		AllocMessageHandle((cv*)p);
 		return p;
 	}
 
 	[SecurityCritical]
-	internal static unsafe void LanguageSupportDestruct(b.LanguageSupport* p)
+	internal static unsafe void LanguageSupportDestruct(LanguageSupport* p)
 	{
 		FreeMessageHandle((cv*)p);
 	}
 
 	/// <summary>
-	/// Counts this load in nc and then runs yd. The increment sits in the finally of an empty try
+	/// Counts this load in domainCount and then runs RunLoadSequence. The increment sits in the
+	/// finally of an empty try
 	/// inside a constrained region, so it runs together with setting flag. The catch blocks use
 	/// flag to undo the count only if it was taken, then throw a module-load exception with the
 	/// last stage message set.
@@ -2270,7 +2276,7 @@ internal partial class Module1 {
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal static unsafe void LanguageSupportInitialize(b.LanguageSupport* p)
+	internal static unsafe void LanguageSupportInitialize(LanguageSupport* p)
 	{
 		bool flag = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
@@ -2285,10 +2291,10 @@ internal partial class Module1 {
 			}
 			finally
 			{
-				Interlocked.Increment(ref nc);
+				Interlocked.Increment(ref domainCount);
 				flag = true;
 			}
-			yd(p);
+			RunLoadSequence(p);
 		}
 		catch (Exception ex)
 		{
@@ -2375,18 +2381,18 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Clears lockHandle before passing the new object to yt.
+	/// Clears lockHandle before passing the new object to AllocLockHandle.
 	/// </summary>
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	internal static unsafe void SetLockObject(object value)
 	{
 		lockHandle = null;
-		yt(value);
+		AllocLockHandle(value);
 	}
 
 	/// <summary>
-	/// Tests the result of yu(), not lockHandle directly.
+	/// Tests the result of GetLockObject(), not lockHandle directly.
 	/// </summary>
 	[SecuritySafeCritical]
 	[DebuggerStepThrough]
@@ -2394,7 +2400,7 @@ internal partial class Module1 {
 	internal static bool IsLockInitialized()
 	{
 		bool result;
-		if (yu() == null)
+		if (GetLockObject() == null)
 		{
 			result = false;
 		}
@@ -2422,8 +2428,8 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// The call that brings the count to 0 runs yv. Example: two AllocGlobalLock calls followed by
-	/// two FreeGlobalLock calls run yv once, on the second free.
+	/// The call that brings the count to 0 runs FreeLockHandle. Example: two AllocGlobalLock calls
+	/// followed by two FreeGlobalLock calls run FreeLockHandle once, on the second free.
 	/// </summary>
 	[DebuggerStepThrough]
 	[SecurityCritical]
@@ -2432,26 +2438,27 @@ internal partial class Module1 {
 		lockRefCount = lockRefCount - 1;
 		if (lockRefCount == 0)
 		{
-			yv();
+			FreeLockHandle();
 		}
 	}
 
 	/// <summary>
-	/// EnterLock and ExitLock use the object from yu(); callers must check IsLockInitialized first,
+	/// EnterLock and ExitLock use the object from GetLockObject(); callers must check
+	/// IsLockInitialized first,
 	/// as the Try variants do.
 	/// </summary>
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	internal static void EnterLock()
 	{
-		Monitor.Enter(yu());
+		Monitor.Enter(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	internal static void ExitLock()
 	{
-		Monitor.Exit(yu());
+		Monitor.Exit(GetLockObject());
 	}
 
 	/// <summary>
@@ -2632,7 +2639,8 @@ internal partial class Module1 {
 
 	/// <summary>
 	/// Takes a global lock reference. If a lock exists, it allocates a 128-byte block (32 four-byte
-	/// entries), stores its encoded address in both nk and nl, sets nj to 32 and returns 1;
+	/// entries), stores its encoded address in both __onexitbegin_m and __onexitend_m, sets
+	/// __exit_list_size_m to 32 and returns 1;
 	/// otherwise it allocates nothing and returns 0.
 	/// </summary>
 	[SecurityCritical]
@@ -2645,9 +2653,9 @@ internal partial class Module1 {
 		if (flag2)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			nk = (void**)EncodePointer(intPtr.ToPointer());
-			nl = nk;
-			nj = 32U;
+			__onexitbegin_m = (void**)EncodePointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32U;
 			num = 1;
 		}
 		return num;
@@ -2675,12 +2683,12 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// The module that contains b.ThisModule, against which ResolveMethodPointer resolves tokens.
+	/// The module that contains ThisModule, against which ResolveMethodPointer resolves tokens.
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(ThisModule).Module.ModuleHandle;
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using CrtImplementationDetails;
 using Xunit;
 
 [CollectionDefinition("module state", DisableParallelization = true)]
@@ -63,11 +64,11 @@ public unsafe class ModuleLoadTests
 	public void StartLoadsTheModuleAndTheUninitializerUnloadsItOnce()
 	{
 		Reload();
-		Assert.Equal(1, Module1.nc);
-		Assert.All(new[] { Module1.initStateA, Module1.initStateB, Module1.initStateC, Module1.initStateD }, state => Assert.Equal(b.Progress.State.Completed, state));
+		Assert.Equal(1, Module1.domainCount);
+		Assert.All(new[] { Module1.vtablesState, Module1.nativeState, Module1.perProcessState, Module1.perDomainState }, state => Assert.Equal(Progress.State.Completed, state));
 		Assert.Equal(1, Module1.domainInitialized);
-		Assert.True(Module1.nk != null && Module1.nl != null && Module1.__onexitbegin_app_domain != null);
-		Assert.Equal(32U, Module1.nj);
+		Assert.True(Module1.__onexitbegin_m != null && Module1.__onexitend_m != null && Module1.__onexitbegin_app_domain != null);
+		Assert.Equal(32U, Module1.__exit_list_size_m);
 		Assert.Equal(2, Module1.lockRefCount);
 		Assert.True(Module1.IsLockInitialized());
 		Assert.Equal(40, AtlSize);
@@ -76,18 +77,18 @@ public unsafe class ModuleLoadTests
 		Assert.Equal(0, AddDomainExit(&DomainExit));
 		Assert.Equal(0, Module1._atexit_m(&ProcessExit));
 
-		b.ModuleUninitializer._ModuleUninitializer.Uninitialize(null, EventArgs.Empty);
+		ModuleUninitializer._ModuleUninitializer.Uninitialize(null, EventArgs.Empty);
 		Assert.Equal("domain process(atl 40) ", s_calls);
 		Assert.Equal(0, AtlSize);
-		Assert.Equal(0, Module1.nc);
-		Assert.False(Module1.mz || Module1.nb || Module1.nf);
+		Assert.Equal(0, Module1.domainCount);
+		Assert.False(Module1.perProcessDone || Module1.nativeDone || Module1.nativeDoneByStart);
 		Assert.Equal(__enative_startup_state.__uninitialized, Module1.__native_startup_state);
-		Assert.True(Module1.nk == null && Module1.nl == null && Module1.__onexitbegin_app_domain == null && Module1.__onexitend_app_domain == null);
+		Assert.True(Module1.__onexitbegin_m == null && Module1.__onexitend_m == null && Module1.__onexitbegin_app_domain == null && Module1.__onexitend_app_domain == null);
 		Assert.Equal(0, Module1.lockRefCount);
 		Assert.False(Module1.IsLockInitialized());
 		Assert.True(Module1.ShouldInitializeNative());
 		Module1.DomainUnload(null, EventArgs.Empty);
-		Assert.Equal(0, Module1.nc);
+		Assert.Equal(0, Module1.domainCount);
 		Assert.Equal("domain process(atl 40) ", s_calls);
 		typeof(Module1).TypeInitializer.Invoke(null, null);
 	}
@@ -125,21 +126,21 @@ public unsafe class ModuleLoadTests
 	{
 		Reload();
 		Module1.DomainUnload(null, EventArgs.Empty);
-		b.ModuleUninitializer uninitializer = b.ModuleUninitializer._ModuleUninitializer;
-		b.ModuleUninitializer._ModuleUninitializer = null;
-		b.LanguageSupport support;
-		b.LanguageSupport* p = Module1.LanguageSupportConstruct(&support);
+		ModuleUninitializer uninitializer = ModuleUninitializer._ModuleUninitializer;
+		ModuleUninitializer._ModuleUninitializer = null;
+		LanguageSupport support;
+		LanguageSupport* p = Module1.LanguageSupportConstruct(&support);
 		try
 		{
-			b.ModuleLoadException ex = Assert.Throws<b.ModuleLoadException>(() => Module1.LanguageSupportInitialize(p));
+			ModuleLoadException ex = Assert.Throws<ModuleLoadException>(() => Module1.LanguageSupportInitialize(p));
 			Assert.Equal("The C++ module failed to load during registration for the unload events.\n", ex.Message);
 			Assert.IsType<NullReferenceException>(ex.InnerException);
-			Assert.Equal(0, Module1.nc);
+			Assert.Equal(0, Module1.domainCount);
 			Assert.False(Module1.IsLockInitialized());
 		}
 		finally
 		{
-			b.ModuleUninitializer._ModuleUninitializer = uninitializer;
+			ModuleUninitializer._ModuleUninitializer = uninitializer;
 			Module1.LanguageSupportDestruct(p);
 		}
 		typeof(Module1).TypeInitializer.Invoke(null, null);
@@ -149,14 +150,14 @@ public unsafe class ModuleLoadTests
 	public void FailedCleanupCarriesBothFailures()
 	{
 		Reload();
-		Interlocked.Increment(ref Module1.nc);
+		Interlocked.Increment(ref Module1.domainCount);
 		s_thrown = false;
 		Assert.Equal(0, AddDomainExit(&ThrowOnce));
 		Exception load = new TimeoutException();
-		b.ModuleLoadExceptionHandlerException ex = Assert.Throws<b.ModuleLoadExceptionHandlerException>(() => Module1.CleanupAfterFailure(null, load));
+		ModuleLoadExceptionHandlerException ex = Assert.Throws<ModuleLoadExceptionHandlerException>(() => Module1.CleanupAfterFailure(null, load));
 		Assert.Same(load, ex.InnerException);
 		Assert.Equal("exit function", ex.NestedException.Message);
-		Assert.Equal(1, Module1.nc);
+		Assert.Equal(1, Module1.domainCount);
 		Reload();
 	}
 }
