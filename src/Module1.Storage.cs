@@ -12,9 +12,9 @@ using msclr.delegate_map.@internal;
 
 internal partial class Module1 {
 	/// <summary>
-	/// The base constructor behind tq, om, pi, nq, oy and ua: lays out the storage object around the
-	/// service's connector, creates the sign-in panel and subscribes each connector and panel event
-	/// to the object's delegate proxy. Returns the block as the base pointer.
+	/// The base constructor behind the per-service constructors below: lays out the storage object
+	/// around the service's connector, creates the sign-in panel and subscribes each connector and
+	/// panel event to the object's delegate proxy. Returns the block as the base pointer.
 	/// </summary>
 	internal static unsafe CNxStorageBase* StorageConstruct(CNxStorageBase* p, ICloudStorage storage)
 	{
@@ -43,35 +43,35 @@ internal partial class Module1 {
 	/// The per-service constructors: each keeps its connector in its own typed slot at offset 68
 	/// as well as in the storage slot.
 	/// </summary>
-	internal static unsafe CNxStorageBase* tq(CNxDropbox* p)
+	internal static unsafe CNxStorageBase* DropboxConstruct(CNxDropbox* p)
 	{
 		NxCloud.Dropbox.Dropbox storage = new NxCloud.Dropbox.Dropbox();
 		SetDropbox(AllocDropboxHandle((bf*)((byte*)p + 68)), storage);
 		return StorageConstruct((CNxStorageBase*)p, storage);
 	}
 
-	internal static unsafe CNxStorageBase* om(CNxGoogleDrive* p)
+	internal static unsafe CNxStorageBase* GoogleDriveConstruct(CNxGoogleDrive* p)
 	{
 		GoogleDrive storage = new GoogleDrive();
 		SetGoogleDrive(AllocGoogleDriveHandle((ai*)((byte*)p + 68)), storage);
 		return StorageConstruct((CNxStorageBase*)p, storage);
 	}
 
-	internal static unsafe CNxStorageBase* pi(CNxSkyDrive* p)
+	internal static unsafe CNxStorageBase* SkyDriveConstruct(CNxSkyDrive* p)
 	{
 		SkyDrive storage = new SkyDrive();
 		SetSkyDrive(AllocSkyDriveHandle((al*)((byte*)p + 68)), storage);
 		return StorageConstruct((CNxStorageBase*)p, storage);
 	}
 
-	internal static unsafe CNxStorageBase* nq(CNxBoxDrive* p)
+	internal static unsafe CNxStorageBase* BoxDriveConstruct(CNxBoxDrive* p)
 	{
 		NxCloud.Box.BoxDrive storage = new NxCloud.Box.BoxDrive();
 		SetBoxDrive(AllocBoxDriveHandle((l*)((byte*)p + 68)), storage);
 		return StorageConstruct((CNxStorageBase*)p, storage);
 	}
 
-	internal static unsafe CNxStorageBase* oy(CNxHiDrive* p)
+	internal static unsafe CNxStorageBase* HiDriveConstruct(CNxHiDrive* p)
 	{
 		NxCloud.HiDrive.HiDrive storage = new NxCloud.HiDrive.HiDrive();
 		SetHiDrive(AllocHiDriveHandle((aj*)((byte*)p + 68)), storage);
@@ -82,7 +82,7 @@ internal partial class Module1 {
 	/// The WebDAV connector is given the service value, so each of the four WebDAV values has a
 	/// server of its own.
 	/// </summary>
-	internal static unsafe CNxStorageBase* ua(CNxWebDav* p, tagNX_CLOUDSTORAGE eStorage)
+	internal static unsafe CNxStorageBase* WebDavConstruct(CNxWebDav* p, tagNX_CLOUDSTORAGE eStorage)
 	{
 		NxCloud.WebDav.WebDav storage = new NxCloud.WebDav.WebDav((int)eStorage);
 		SetWebDav(AllocWebDavHandle((bh*)((byte*)p + 68)), storage);
@@ -93,7 +93,7 @@ internal partial class Module1 {
 	/// Asks the connector in the storage slot for the folder's items and puts them in i; returns 1
 	/// when the folder is there and 0 when it is not.
 	/// </summary>
-	internal static unsafe int qu(CNxStorageBase* p, char* pszFolder, ref ICloudStorageItemCollection i)
+	internal static unsafe int StorageGetFolderItems(CNxStorageBase* p, char* pszFolder, ref ICloudStorageItemCollection i)
 	{
 		i = GetStorage((h*)((byte*)p + 60)).GetFolderItems(new string(pszFolder));
 		return (i != null) ? 1 : 0;
@@ -108,15 +108,16 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Gives a shared string a buffer of its own of nLength characters (sq), or grows an unshared
-	/// one to nLength (ss); the native Preallocate does both and keeps the text.
+	/// Gives a shared string a buffer of its own of nLength characters (StringFork), or grows an
+	/// unshared one to nLength (StringReallocate); the native Preallocate does both and keeps the
+	/// text.
 	/// </summary>
-	internal static unsafe void sq(aw* p, int nLength)
+	internal static unsafe void StringFork(aw* p, int nLength)
 	{
 		SimpleStringPreallocate((ag*)p, nLength);
 	}
 
-	internal static unsafe void ss(aw* p, int nLength)
+	internal static unsafe void StringReallocate(aw* p, int nLength)
 	{
 		SimpleStringPreallocate((ag*)p, nLength);
 	}
@@ -124,7 +125,7 @@ internal partial class Module1 {
 	/// <summary>
 	/// A writable buffer of at least nLength characters with the string's length set to nLength.
 	/// </summary>
-	internal static unsafe char* sp(aw* p, int nLength)
+	internal static unsafe char* StringGetBufferSetLength(aw* p, int nLength)
 	{
 		char* buffer = SimpleStringGetBufferOfLength((ag*)p, nLength);
 		SimpleStringReleaseBuffer((ag*)p, nLength);
@@ -134,7 +135,7 @@ internal partial class Module1 {
 	/// <summary>
 	/// Releases the write buffer with nLength, or with the length up to the terminator for -1.
 	/// </summary>
-	internal static unsafe void sw(aw* p, int nLength)
+	internal static unsafe void StringReleaseBuffer(aw* p, int nLength)
 	{
 		SimpleStringReleaseBuffer((ag*)p, nLength);
 	}
@@ -143,7 +144,7 @@ internal partial class Module1 {
 	/// Returns the std::string to short form: a heap buffer is freed when built is set, its first
 	/// newSize characters kept in place; the capacity becomes 15 and the length newSize.
 	/// </summary>
-	internal static unsafe void wr(bj* p, bool built, uint newSize)
+	internal static unsafe void StdStringTidy(bj* p, bool built, uint newSize)
 	{
 		if (built && *(uint*)((byte*)p + 20) > 15U)
 		{
@@ -160,11 +161,11 @@ internal partial class Module1 {
 	/// Assigns count characters of _Ptr: in place up to 15, past that in a heap buffer of count
 	/// characters and a terminator.
 	/// </summary>
-	internal static unsafe bj* wq(bj* p, sbyte* _Ptr, uint count)
+	internal static unsafe bj* StdStringAssign(bj* p, sbyte* _Ptr, uint count)
 	{
 		if (count > *(uint*)((byte*)p + 20))
 		{
-			wr(p, true, 0U);
+			StdStringTidy(p, true, 0U);
 			*(sbyte**)p = (sbyte*)@new(count + 1U);
 			*(uint*)((byte*)p + 20) = count;
 		}

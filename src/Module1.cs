@@ -927,14 +927,14 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Asks qu for the folder's items. A return of 0 counts as failure here: the fixed code is
-	/// stored as the last result at offset 12 and thrown inside a Win32Exception. The collection
-	/// that is filled in is not used afterwards.
+	/// Asks StorageGetFolderItems for the folder's items. A return of 0 counts as failure here: the
+	/// fixed code is stored as the last result at offset 12 and thrown inside a Win32Exception. The
+	/// collection that is filled in is not used afterwards.
 	/// </summary>
 	internal static unsafe void StorageCheckFolder(CNxStorageBase* p, char* pszFolder)
 	{
 		ICloudStorageItemCollection i = null;
-		int num = qu(p, pszFolder, ref i);
+		int num = StorageGetFolderItems(p, pszFolder, ref i);
 		bool flag = num == 0;
 		if (flag)
 		{
@@ -1485,12 +1485,12 @@ internal partial class Module1 {
 		{
 			nLength = num2;
 		}
-		// A shared buffer, with a reference count above 1, is passed to sq with the target length
-		// instead of being grown in place.
+		// A shared buffer, with a reference count above 1, is passed to StringFork with the target
+		// length instead of being grown in place.
 		bool flag2 = *(int*)((byte*)ptr + 12) > 1;
 		if (flag2)
 		{
-			sq(p, nLength);
+			StringFork(p, nLength);
 		}
 		else
 		{
@@ -1516,7 +1516,7 @@ internal partial class Module1 {
 				{
 					num4 = nLength;
 				}
-				ss(p, num4);
+				StringReallocate(p, num4);
 			}
 		}
 	}
@@ -1547,25 +1547,25 @@ internal partial class Module1 {
 	/// <summary>
 	/// Sets up a scoped write buffer over str. The first pointer-sized slot keeps str, the third
 	/// keeps the length used on release (-1 when flag bit 1 is set, else nMinLength), and the
-	/// second keeps the writable pointer from sp when flag bit 2 is set or from StringPrepareWrite
-	/// otherwise.
+	/// second keeps the writable pointer from StringGetBufferSetLength when flag bit 2 is set or
+	/// from StringPrepareWrite otherwise.
 	/// </summary>
 	internal static unsafe av* StringBufferConstruct(av* p, aw* str, int nMinLength, uint dwFlags)
 	{
 		*(aw**)p = str;
 		*(char**)((byte*)p + sizeof(void*)) = null;
 		*(int*)((byte*)p + 2 * sizeof(void*)) = ((dwFlags & 1U) != 0U) ? (-1) : nMinLength;
-		*(char**)((byte*)p + sizeof(void*)) = ((dwFlags & 2U) != 0U) ? sp(str, nMinLength) : StringPrepareWrite(str, nMinLength);
+		*(char**)((byte*)p + sizeof(void*)) = ((dwFlags & 2U) != 0U) ? StringGetBufferSetLength(str, nMinLength) : StringPrepareWrite(str, nMinLength);
 		return p;
 	}
 
 	/// <summary>
-	/// Passes the length saved at construction to sw, so -1 or nMinLength is decided when the
-	/// buffer is created, not here.
+	/// Passes the length saved at construction to StringReleaseBuffer, so -1 or nMinLength is
+	/// decided when the buffer is created, not here.
 	/// </summary>
 	internal static unsafe void StringBufferDestruct(av* p)
 	{
-		sw(*(aw**)p, *(int*)((byte*)p + 2 * sizeof(void*)));
+		StringReleaseBuffer(*(aw**)p, *(int*)((byte*)p + 2 * sizeof(void*)));
 	}
 
 	/// <summary>
@@ -1641,9 +1641,9 @@ internal partial class Module1 {
 					bool constructed = false;
 					try
 					{
-						// tq receives the raw block, and its result is kept as the base pointer
-						// that the Storage* methods read by offset.
-						storage = (CNxStorageBase*)((dropbox != null) ? tq(dropbox) : null);
+						// DropboxConstruct receives the raw block, and its result is kept as the
+						// base pointer that the Storage* methods read by offset.
+						storage = (CNxStorageBase*)((dropbox != null) ? DropboxConstruct(dropbox) : null);
 						constructed = true;
 					}
 					finally
@@ -1661,9 +1661,9 @@ internal partial class Module1 {
 					bool constructed = false;
 					try
 					{
-						// Same construct-or-free sequence as the Dropbox case, with om on the
-						// Google Drive block.
-						storage = (CNxStorageBase*)((googleDrive != null) ? om(googleDrive) : null);
+						// Same construct-or-free sequence as the Dropbox case, with
+						// GoogleDriveConstruct on the Google Drive block.
+						storage = (CNxStorageBase*)((googleDrive != null) ? GoogleDriveConstruct(googleDrive) : null);
 						constructed = true;
 					}
 					finally
@@ -1681,8 +1681,8 @@ internal partial class Module1 {
 					bool constructed = false;
 					try
 					{
-						// SkyDrive follows the same pattern through pi.
-						storage = (CNxStorageBase*)((skyDrive != null) ? pi(skyDrive) : null);
+						// SkyDrive follows the same pattern through SkyDriveConstruct.
+						storage = (CNxStorageBase*)((skyDrive != null) ? SkyDriveConstruct(skyDrive) : null);
 						constructed = true;
 					}
 					finally
@@ -1700,8 +1700,8 @@ internal partial class Module1 {
 					bool constructed = false;
 					try
 					{
-						// Box follows the same pattern through nq.
-						storage = (CNxStorageBase*)((boxDrive != null) ? nq(boxDrive) : null);
+						// Box follows the same pattern through BoxDriveConstruct.
+						storage = (CNxStorageBase*)((boxDrive != null) ? BoxDriveConstruct(boxDrive) : null);
 						constructed = true;
 					}
 					finally
@@ -1719,8 +1719,8 @@ internal partial class Module1 {
 					bool constructed = false;
 					try
 					{
-						// HiDrive follows the same pattern through oy.
-						storage = (CNxStorageBase*)((hiDrive != null) ? oy(hiDrive) : null);
+						// HiDrive follows the same pattern through HiDriveConstruct.
+						storage = (CNxStorageBase*)((hiDrive != null) ? HiDriveConstruct(hiDrive) : null);
 						constructed = true;
 					}
 					finally
@@ -1733,7 +1733,7 @@ internal partial class Module1 {
 					break;
 				}
 				// All four WebDAV values share one object type; the enum value itself is passed on
-				// to ua.
+				// to WebDavConstruct.
 				case tagNX_CLOUDSTORAGE.NX_CLOUDSTORAGE_WEBDAV:
 				case tagNX_CLOUDSTORAGE.NX_CLOUDSTORAGE_WEBDAV2:
 				case tagNX_CLOUDSTORAGE.NX_CLOUDSTORAGE_WEBDAV3:
@@ -1743,7 +1743,7 @@ internal partial class Module1 {
 					bool constructed = false;
 					try
 					{
-						storage = (CNxStorageBase*)((webDav != null) ? ua(webDav, eStorage) : null);
+						storage = (CNxStorageBase*)((webDav != null) ? WebDavConstruct(webDav, eStorage) : null);
 						constructed = true;
 					}
 					finally
@@ -1981,15 +1981,15 @@ internal partial class Module1 {
 	}
 
 	/// <summary>
-	/// Zeroes the fields at offsets 16 and 20, calls wr(p, false, 0), measures _Ptr up to its
-	/// terminator and passes that count to wq. Example: "abc" gives 3; an empty string skips the
-	/// scan and gives 0.
+	/// Zeroes the fields at offsets 16 and 20, calls StdStringTidy(p, false, 0), measures _Ptr up
+	/// to its terminator and passes that count to StdStringAssign. Example: "abc" gives 3; an empty
+	/// string skips the scan and gives 0.
 	/// </summary>
 	internal static unsafe bj* StdStringConstruct(bj* p, sbyte* _Ptr)
 	{
 		*(int*)((byte*)p + 16) = 0;
 		*(int*)((byte*)p + 20) = 0;
-		wr(p, false, 0u);
+		StdStringTidy(p, false, 0u);
 		sbyte* value;
 		uint num;
 		if (*_Ptr == 0)
@@ -2005,16 +2005,17 @@ internal partial class Module1 {
 			}
 			num = (uint)(value - _Ptr);
 		}
-		wq(p, _Ptr, num);
+		StdStringAssign(p, _Ptr, num);
 		return p;
 	}
 
 	/// <summary>
-	/// Calls wr with true and 0, the counterpart of the false call made during construction.
+	/// Calls StdStringTidy with true and 0, the counterpart of the false call made during
+	/// construction.
 	/// </summary>
 	internal static unsafe void StdStringDestruct(bj* p)
 	{
-		wr(p, true, 0u);
+		StdStringTidy(p, true, 0u);
 	}
 
 	/// <summary>
@@ -2085,8 +2086,7 @@ internal partial class Module1 {
 
 	/// <summary>
 	/// True in either of two cases: HasPerProcessStartup() holds and perProcessDone is false, or
-	/// HasNativeStartup() holds, nativeDone is false and
-	/// native startup is still uninitialized.
+	/// HasNativeStartup() holds, nativeDone is false and native startup is still uninitialized.
 	/// </summary>
 	[SecuritySafeCritical]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2143,8 +2143,7 @@ internal partial class Module1 {
 
 	/// <summary>
 	/// The message is updated before RunInDefaultDomain runs, so a load failure raised from that
-	/// call reports this
-	/// stage.
+	/// call reports this stage.
 	/// </summary>
 	[SecurityCritical]
 	internal static unsafe void InitializeDefaultDomain(LanguageSupport* p)
@@ -2174,8 +2173,7 @@ internal partial class Module1 {
 	/// <summary>
 	/// Runs the exit callback and resets startup state: perProcessDone and nativeDone are cleared.
 	/// When nativeDoneByStart is set, _cexit also runs, native startup returns to uninitialized and
-	/// nativeDoneByStart is cleared, which lets
-	/// ShouldInitializeNative return true again later.
+	/// nativeDoneByStart is cleared, which lets ShouldInitializeNative return true again later.
 	/// </summary>
 	[SecurityCritical]
 	internal static unsafe int NativeExitCallback(void* cookie)
@@ -2268,10 +2266,9 @@ internal partial class Module1 {
 
 	/// <summary>
 	/// Counts this load in domainCount and then runs RunLoadSequence. The increment sits in the
-	/// finally of an empty try
-	/// inside a constrained region, so it runs together with setting flag. The catch blocks use
-	/// flag to undo the count only if it was taken, then throw a module-load exception with the
-	/// last stage message set.
+	/// finally of an empty try inside a constrained region, so it runs together with setting flag.
+	/// The catch blocks use flag to undo the count only if it was taken, then throw a module-load
+	/// exception with the last stage message set.
 	/// </summary>
 	[DebuggerStepThrough]
 	[SecurityCritical]
@@ -2444,8 +2441,7 @@ internal partial class Module1 {
 
 	/// <summary>
 	/// EnterLock and ExitLock use the object from GetLockObject(); callers must check
-	/// IsLockInitialized first,
-	/// as the Try variants do.
+	/// IsLockInitialized first, as the Try variants do.
 	/// </summary>
 	[DebuggerStepThrough]
 	[SecurityCritical]
@@ -2640,8 +2636,7 @@ internal partial class Module1 {
 	/// <summary>
 	/// Takes a global lock reference. If a lock exists, it allocates a 128-byte block (32 four-byte
 	/// entries), stores its encoded address in both __onexitbegin_m and __onexitend_m, sets
-	/// __exit_list_size_m to 32 and returns 1;
-	/// otherwise it allocates nothing and returns 0.
+	/// __exit_list_size_m to 32 and returns 1; otherwise it allocates nothing and returns 0.
 	/// </summary>
 	[SecurityCritical]
 	[DebuggerStepThrough]

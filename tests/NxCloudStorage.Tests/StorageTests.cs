@@ -46,7 +46,7 @@ public unsafe class StorageTests
 		ICloudStorageItemCollection items = null;
 		fixed (char* root = "/")
 		{
-			Assert.Equal(1, Module1.qu(p, root, ref items));
+			Assert.Equal(1, Module1.StorageGetFolderItems(p, root, ref items));
 		}
 		Assert.Equal(new[] { Native.ServiceFolders[service] }, items);
 	}
