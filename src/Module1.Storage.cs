@@ -8,6 +8,7 @@ using NxCloud.Authentication;
 using NxCloud.Base;
 using NxCloud.GoogleDrive;
 using NxCloud.SkyDrive;
+using std;
 using msclr.delegate_map.@internal;
 
 internal partial class Module1 {
@@ -22,8 +23,8 @@ internal partial class Module1 {
 		AllocDelegateProxyHandle((m*)((byte*)p + 4));
 		*(int*)((byte*)p + 8) = 0;
 		*(int*)((byte*)p + 12) = 0;
-		StringConstruct((g*)((byte*)p + 16));
-		StringConstruct((g*)((byte*)p + 20));
+		StringConstruct((CString*)((byte*)p + 16));
+		StringConstruct((CString*)((byte*)p + 20));
 		SetStorage(AllocStorageHandle((h*)((byte*)p + 60)), storage);
 		OAuthWinformsPanel panel = new OAuthWinformsPanel();
 		SetAuthPanel(AllocAuthPanelHandle((i*)((byte*)p + 64)), panel);
@@ -144,7 +145,7 @@ internal partial class Module1 {
 	/// Returns the std::string to short form: a heap buffer is freed when built is set, its first
 	/// newSize characters kept in place; the capacity becomes 15 and the length newSize.
 	/// </summary>
-	internal static unsafe void StdStringTidy(bj* p, bool built, uint newSize)
+	internal static unsafe void StdStringTidy(basic_string* p, bool built, uint newSize)
 	{
 		if (built && *(uint*)((byte*)p + 20) > 15U)
 		{
@@ -161,7 +162,7 @@ internal partial class Module1 {
 	/// Assigns count characters of _Ptr: in place up to 15, past that in a heap buffer of count
 	/// characters and a terminator.
 	/// </summary>
-	internal static unsafe bj* StdStringAssign(bj* p, sbyte* _Ptr, uint count)
+	internal static unsafe basic_string* StdStringAssign(basic_string* p, sbyte* _Ptr, uint count)
 	{
 		if (count > *(uint*)((byte*)p + 20))
 		{

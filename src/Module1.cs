@@ -119,7 +119,7 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAssign", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringAssign(g* p0, char* p1);
+	internal static extern unsafe CString* StringAssign(CString* p0, char* p1);
 
 	/// <summary>
 	/// Supplies the string manager that the StringConstruct and SimpleStringConstruct overloads
@@ -144,12 +144,12 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringDestruct", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe void StringDestruct(g* p0);
+	internal static extern unsafe void StringDestruct(CString* p0);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAssignString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringAssign(g* p0, g* p1);
+	internal static extern unsafe CString* StringAssign(CString* p0, CString* p1);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringGetString", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -189,32 +189,32 @@ internal partial class Module1 {
 		CallingConvention.ThisCall, EntryPoint = "StringCompare", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe int StringCompare(g* p0, char* p1);
+	internal static extern unsafe int StringCompare(CString* p0, char* p1);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringFind", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe int StringFind(g* p0, char* p1, int p2);
+	internal static extern unsafe int StringFind(CString* p0, char* p1, int p2);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringLeft", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringLeft(g* p0, g* p1, int p2);
+	internal static extern unsafe CString* StringLeft(CString* p0, CString* p1, int p2);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringRight", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringRight(g* p0, g* p1, int p2);
+	internal static extern unsafe CString* StringRight(CString* p0, CString* p1, int p2);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringLoadString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe int StringLoadString(g* p0, HINSTANCE__* p1, uint p2, ushort p3);
+	internal static extern unsafe int StringLoadString(CString* p0, HINSTANCE__* p1, uint p2, ushort p3);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructTextMgr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe g* StringConstruct(g* p0, char* p1, IAtlStringMgr* p2);
+	internal static extern unsafe CString* StringConstruct(CString* p0, char* p1, IAtlStringMgr* p2);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "AllocateArray", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -259,8 +259,8 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructTextLengthMgr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe g* StringConstruct(
-		g* p0, 
+	internal static extern unsafe CString* StringConstruct(
+		CString* p0, 
 		char* p1, 
 		int p2, 
 		IAtlStringMgr* p3);
@@ -305,12 +305,12 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAsSimpleString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe aw* StringAsSimpleString(g* p0);
+	internal static extern unsafe aw* StringAsSimpleString(CString* p0);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructMgr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe g* StringConstruct(g* p0, IAtlStringMgr* p1);
+	internal static extern unsafe CString* StringConstruct(CString* p0, IAtlStringMgr* p1);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "SimpleStringPreallocate", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -325,7 +325,7 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAppend", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringAppend(g* p0, char* p1);
+	internal static extern unsafe CString* StringAppend(CString* p0, char* p1);
 
 	/// <summary>
 	/// Char overloads are marshalled as U2 so each passes exactly one UTF-16 code unit to the
@@ -335,7 +335,7 @@ internal partial class Module1 {
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int StringFind(
-		g* p0, 
+		CString* p0, 
 		[MarshalAs(UnmanagedType.U2)] char p1, 
 		int p2);
 
@@ -343,7 +343,7 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern unsafe int StringReplace(
-		g* p0, 
+		CString* p0, 
 		[MarshalAs(UnmanagedType.U2)] char p1, 
 		[MarshalAs(UnmanagedType.U2)] char p2);
 
@@ -355,7 +355,7 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe g* StringConstruct(g* p0);
+	internal static extern unsafe CString* StringConstruct(CString* p0);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxGetLangId", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -390,7 +390,7 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructText", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringConstruct(g* p0, char* p1);
+	internal static extern unsafe CString* StringConstruct(CString* p0, char* p1);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.StdCall, EntryPoint = "AfxThrowMemoryException", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -410,7 +410,7 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringConstructString", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringConstruct(g* p0, g* p1);
+	internal static extern unsafe CString* StringConstruct(CString* p0, CString* p1);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "new", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -420,7 +420,7 @@ internal partial class Module1 {
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "StringAssignAnsi", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	internal static extern unsafe g* StringAssign(g* p0, sbyte* p1);
+	internal static extern unsafe CString* StringAssign(CString* p0, sbyte* p1);
 
 	[DllImport("nxnative", CallingConvention = CallingConvention.ThisCall, EntryPoint = "AtlComModuleConstruct", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -947,9 +947,9 @@ internal partial class Module1 {
 	/// Copies the message string at offset 16 into the caller's string and always returns 0; the
 	/// source string at offset 20 is not returned.
 	/// </summary>
-	internal static unsafe int StorageGetErrorText(CNxStorageBase* p, g* strErrorText)
+	internal static unsafe int StorageGetErrorText(CNxStorageBase* p, CString* strErrorText)
 	{
-		StringAssign(strErrorText, (g*)((byte*)p + 16));
+		StringAssign(strErrorText, (CString*)((byte*)p + 16));
 		return 0;
 	}
 
@@ -974,8 +974,8 @@ internal partial class Module1 {
 		{
 			*(int*)((byte*)p + 12) = hResult;
 		}
-		StringAssign((g*)((byte*)p + 16), pszErrorMessage);
-		StringAssign((g*)((byte*)p + 20), pszErrorSource);
+		StringAssign((CString*)((byte*)p + 16), pszErrorMessage);
+		StringAssign((CString*)((byte*)p + 20), pszErrorSource);
 	}
 
 	/// <summary>
@@ -1056,7 +1056,7 @@ internal partial class Module1 {
 	/// The base login, password login and token entry points all store the same fixed code and
 	/// throw it without reading their arguments.
 	/// </summary>
-	internal static unsafe void StorageLogin(CNxStorageBase* p, HWND__* hWndParent, g* strTokens)
+	internal static unsafe void StorageLogin(CNxStorageBase* p, HWND__* hWndParent, CString* strTokens)
 	{
 		*(int*)((byte*)p + 12) = -2147467263;
 		throw new Win32Exception(-2147467263);
@@ -1068,7 +1068,7 @@ internal partial class Module1 {
 		throw new Win32Exception(-2147467263);
 	}
 
-	internal static unsafe void StorageSetTokens(CNxStorageBase* p, g* strTokens)
+	internal static unsafe void StorageSetTokens(CNxStorageBase* p, CString* strTokens)
 	{
 		*(int*)((byte*)p + 12) = -2147467263;
 		throw new Win32Exception(-2147467263);
@@ -1550,7 +1550,7 @@ internal partial class Module1 {
 	/// second keeps the writable pointer from StringGetBufferSetLength when flag bit 2 is set or
 	/// from StringPrepareWrite otherwise.
 	/// </summary>
-	internal static unsafe av* StringBufferConstruct(av* p, aw* str, int nMinLength, uint dwFlags)
+	internal static unsafe CStrBuf* StringBufferConstruct(CStrBuf* p, aw* str, int nMinLength, uint dwFlags)
 	{
 		*(aw**)p = str;
 		*(char**)((byte*)p + sizeof(void*)) = null;
@@ -1563,7 +1563,7 @@ internal partial class Module1 {
 	/// Passes the length saved at construction to StringReleaseBuffer, so -1 or nMinLength is
 	/// decided when the buffer is created, not here.
 	/// </summary>
-	internal static unsafe void StringBufferDestruct(av* p)
+	internal static unsafe void StringBufferDestruct(CStrBuf* p)
 	{
 		StringReleaseBuffer(*(aw**)p, *(int*)((byte*)p + 2 * sizeof(void*)));
 	}
@@ -1772,7 +1772,7 @@ internal partial class Module1 {
 		return result;
 	}
 
-	internal static unsafe int NxCloudStorageGetErrorText(void* hStorage, g* strErrorText)
+	internal static unsafe int NxCloudStorageGetErrorText(void* hStorage, CString* strErrorText)
 	{
 		// The output is emptied first, so a caller passing a null handle gets an empty message
 		// rather than stale text.
@@ -1858,7 +1858,7 @@ internal partial class Module1 {
 	/// Accepts the tokens and does nothing, so on WebDAV objects setting tokens never throws,
 	/// unlike the base StorageSetTokens.
 	/// </summary>
-	internal static unsafe void WebDavSetTokens(CNxWebDav* p, g* strTokens)
+	internal static unsafe void WebDavSetTokens(CNxWebDav* p, CString* strTokens)
 	{
 	}
 
@@ -1985,7 +1985,7 @@ internal partial class Module1 {
 	/// to its terminator and passes that count to StdStringAssign. Example: "abc" gives 3; an empty
 	/// string skips the scan and gives 0.
 	/// </summary>
-	internal static unsafe bj* StdStringConstruct(bj* p, sbyte* _Ptr)
+	internal static unsafe basic_string* StdStringConstruct(basic_string* p, sbyte* _Ptr)
 	{
 		*(int*)((byte*)p + 16) = 0;
 		*(int*)((byte*)p + 20) = 0;
@@ -2013,7 +2013,7 @@ internal partial class Module1 {
 	/// Calls StdStringTidy with true and 0, the counterpart of the false call made during
 	/// construction.
 	/// </summary>
-	internal static unsafe void StdStringDestruct(bj* p)
+	internal static unsafe void StdStringDestruct(basic_string* p)
 	{
 		StdStringTidy(p, true, 0u);
 	}

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 4)]
 [NativeCppClass]
-internal struct g
+internal struct CString
 {
 }
 
@@ -35,16 +35,7 @@ internal struct aw
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 12)]
 [NativeCppClass]
-internal struct av
-{
-}
-
-/// <summary>
-/// A std::string: short text in place or a heap pointer at 0, length at +16, capacity at +20.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, Size = 24)]
-[NativeCppClass]
-internal struct bj
+internal struct CStrBuf
 {
 }
 
@@ -367,6 +358,15 @@ namespace ATL
 
 namespace std
 {
+	/// <summary>
+	/// A std::string: short text in place or a heap pointer at 0, length at +16, capacity at +20.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, Size = 24)]
+	[NativeCppClass]
+	internal struct basic_string
+	{
+	}
+
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
 	internal struct error_category

@@ -50,10 +50,10 @@ internal static unsafe class Program
 		Console.WriteLine("last result {0}", Module1.StorageGetLastResult(storage));
 		// A standalone CString lives in 8 zeroed bytes.
 		ulong slot = 0;
-		Module1.StringConstruct((g*)&slot);
-		Module1.NxCloudStorageGetErrorText(handle, (g*)&slot);
+		Module1.StringConstruct((CString*)&slot);
+		Module1.NxCloudStorageGetErrorText(handle, (CString*)&slot);
 		Console.WriteLine("error text \"{0}\"", new string(Module1.SimpleStringGetString((ag*)&slot)));
-		Module1.StringDestruct((g*)&slot);
+		Module1.StringDestruct((CString*)&slot);
 		Module1.StorageClose(storage);
 		Module1.StorageIsConnected(storage, &connected);
 		Console.WriteLine("connected after close {0}", connected);

@@ -13,8 +13,8 @@ public unsafe class PathTests
 	{
 		byte* p = (byte*)Marshal.AllocHGlobal(24);
 		*(long*)(p + 8) = *(long*)(p + 16) = 0;
-		Module1.StringConstruct((g*)(p + 12));
-		Native.Assign((g*)(p + 12), path);
+		Module1.StringConstruct((CString*)(p + 12));
+		Native.Assign((CString*)(p + 12), path);
 		return (ao*)p;
 	}
 
@@ -88,14 +88,14 @@ public unsafe class StringTests
 	[Fact]
 	public void PrepareWriteKeepsABigEnoughBufferAndGrowsByTheRule()
 	{
-		g* s = Native.NewString("abc");
+		CString* s = Native.NewString("abc");
 		Module1.SimpleStringPreallocate((ag*)s, 100);
 		char* buffer = *(char**)s;
 		Assert.True(buffer == Module1.StringPrepareWrite((aw*)s, 100));
 		Module1.StringPrepareWrite((aw*)s, 120);
 		Assert.Equal(150, Native.Header(s, -8));
 		Assert.Equal("abc", Native.Text(s));
-		g* t = Native.NewString("abc");
+		CString* t = Native.NewString("abc");
 		Module1.SimpleStringPreallocate((ag*)t, 100);
 		Module1.StringPrepareWrite((aw*)t, 200);
 		Assert.Equal(200, Native.Header(t, -8));
@@ -104,8 +104,8 @@ public unsafe class StringTests
 	[Fact]
 	public void PrepareWriteGivesASharedBufferItsOwnCopy()
 	{
-		g* s = Native.NewString("abc");
-		g* shared = Native.NewString("");
+		CString* s = Native.NewString("abc");
+		CString* shared = Native.NewString("");
 		Module1.StringAssign(shared, s);
 		Assert.Equal(2, Native.Header(s, -4));
 		Assert.True(Module1.StringPrepareWrite((aw*)s, 3) != *(char**)shared);
@@ -116,7 +116,7 @@ public unsafe class StringTests
 	[Fact]
 	public void NegativeLengthAndOutOfMemoryRaise()
 	{
-		g* s = Native.NewString("abc");
+		CString* s = Native.NewString("abc");
 		Assert.Throws<ArgumentException>(() => Module1.StringPrepareWrite((aw*)s, -1));
 		Assert.Throws<OutOfMemoryException>(() => Module1.ThrowOutOfMemory());
 	}
@@ -127,15 +127,15 @@ public unsafe class StringTests
 	[InlineData(2U, 5)]
 	public void BufferReleasesWithTheLengthChosenAtConstruction(uint flags, int length)
 	{
-		g* s = Native.NewString("xyz");
+		CString* s = Native.NewString("xyz");
 		byte* buffer = stackalloc byte[3 * sizeof(void*)];
-		Module1.StringBufferConstruct((av*)buffer, (aw*)s, 5, flags);
+		Module1.StringBufferConstruct((CStrBuf*)buffer, (aw*)s, 5, flags);
 		char* text = *(char**)(buffer + sizeof(void*));
 		Assert.Equal(flags == 2U ? 5 : 3, Native.Length(s));
 		text[0] = 'a';
 		text[1] = 'b';
 		text[2] = '\0';
-		Module1.StringBufferDestruct((av*)buffer);
+		Module1.StringBufferDestruct((CStrBuf*)buffer);
 		Assert.Equal(length, Native.Length(s));
 	}
 
@@ -148,11 +148,11 @@ public unsafe class StringTests
 		byte* p = stackalloc byte[24];
 		fixed (byte* ansi = Encoding.ASCII.GetBytes(text + "\0"))
 		{
-			Module1.StdStringConstruct((bj*)p, (sbyte*)ansi);
+			Module1.StdStringConstruct((std.basic_string*)p, (sbyte*)ansi);
 		}
 		Assert.Equal(text.Length, *(int*)(p + 16));
 		Assert.Equal(text, new string(onHeap ? *(sbyte**)p : (sbyte*)p));
-		Module1.StdStringDestruct((bj*)p);
+		Module1.StdStringDestruct((std.basic_string*)p);
 		Assert.Equal(new[] { 0, 15 }, new[] { *(int*)(p + 16), *(int*)(p + 20) });
 	}
 }

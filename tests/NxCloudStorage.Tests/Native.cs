@@ -31,14 +31,14 @@ internal static unsafe class Native
 	/// <summary>
 	/// A standalone CString lives in 8 zeroed bytes.
 	/// </summary>
-	internal static g* NewString(string text)
+	internal static CString* NewString(string text)
 	{
-		g* s = (g*)Marshal.AllocHGlobal(8);
+		CString* s = (CString*)Marshal.AllocHGlobal(8);
 		*(long*)s = 0;
 		return Assign(Module1.StringConstruct(s), text);
 	}
 
-	internal static g* Assign(g* s, string text)
+	internal static CString* Assign(CString* s, string text)
 	{
 		fixed (char* t = text)
 		{

@@ -75,7 +75,7 @@ public unsafe class StorageTests
 			Module1.StorageSetError(p, -5, first, first);
 			Module1.StorageSetError(p, 7, second, source);
 			Assert.Equal(-5, Module1.StorageGetLastResult(p));
-			g* text = Native.NewString("stale");
+			CString* text = Native.NewString("stale");
 			Assert.Equal(0, Module1.NxCloudStorageGetErrorText(p, text));
 			Assert.Equal("second", Native.Text(text));
 			Assert.Equal("source", Native.Text((byte*)p + 20));
@@ -90,7 +90,7 @@ public unsafe class StorageTests
 	[Fact]
 	public void ErrorTextOfANullHandleIsEmpty()
 	{
-		g* text = Native.NewString("stale");
+		CString* text = Native.NewString("stale");
 		Assert.Equal(-2147024809, Module1.NxCloudStorageGetErrorText(null, text));
 		Assert.Equal("", Native.Text(text));
 	}
@@ -149,7 +149,7 @@ public unsafe class StorageTests
 	public void LoginsRecordAndThrowNotImplementedWhileWebDavAcceptsTokens()
 	{
 		CNxStorageBase* p = Native.Create(Dropbox);
-		g* tokens = Native.NewString("tokens");
+		CString* tokens = Native.NewString("tokens");
 		Action[] logins =
 		{
 			() => Module1.StorageLogin(p, null, tokens),
