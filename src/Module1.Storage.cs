@@ -28,7 +28,7 @@ internal partial class Module1 {
 		SetStorage(AllocStorageHandle((h*)((byte*)p + 60)), storage);
 		OAuthWinformsPanel panel = new OAuthWinformsPanel();
 		SetAuthPanel(AllocAuthPanelHandle((i*)((byte*)p + 64)), panel);
-		CNxStorageBase.delegate_proxy_type proxy = GetDelegateProxy((k*)p, p);
+		CNxStorageBase.delegate_proxy_type proxy = GetDelegateProxy((delegate_proxy_factory*)p, p);
 		storage.Connecting += proxy.OnConnecting;
 		storage.Connected += proxy.OnConnected;
 		storage.OperationStarted += proxy.OnOperationStarted;

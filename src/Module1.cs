@@ -602,11 +602,11 @@ internal partial class Module1 {
 	/// pNativeTarget is built only while that slot's target is null, so later calls get the same
 	/// instance. AllocDelegateProxyHandle must have filled the slot first.
 	/// </summary>
-	internal static unsafe CNxStorageBase.delegate_proxy_type GetDelegateProxy(k* p,
+	internal static unsafe CNxStorageBase.delegate_proxy_type GetDelegateProxy(delegate_proxy_factory* p,
 		CNxStorageBase* pNativeTarget)
 	{
 		// Offset 4 is the delegate-proxy slot; the four bytes at p itself are not touched here.
-		k* p2 = (k*)((int)p + 4);
+		delegate_proxy_factory* p2 = (delegate_proxy_factory*)((int)p + 4);
 		if (GetDelegateProxyTarget((m*)p2) == null)
 		{
 			SetDelegateProxy((m*)p2, new CNxStorageBase.delegate_proxy_type(pNativeTarget));
@@ -1131,9 +1131,9 @@ internal partial class Module1 {
 	/// leading slash is skipped and kept. Examples: "/a/b" becomes "/a"; "/a" becomes "/"; "/a/b/"
 	/// loses only its trailing slash; "ab" becomes empty; "/" is left as is and returns 0.
 	/// </summary>
-	internal static unsafe int PathRemoveLastSegment(ao* p)
+	internal static unsafe int PathRemoveLastSegment(PathObject* p)
 	{
-		ao* ptr = (ao*)((byte*)p + 12);
+		PathObject* ptr = (PathObject*)((byte*)p + 12);
 		// The buffer is taken at its current length so characters can be overwritten in place;
 		// SimpleStringReleaseBuffer with -1 below recomputes the length from the new terminator.
 		char* ptr2 = SimpleStringGetBufferOfLength((ag*)ptr, SimpleStringGetLength((ag*)ptr));
@@ -1328,9 +1328,9 @@ internal partial class Module1 {
 	/// while "/a" gives 0 at the second character and "" gives 0 at the first, because the
 	/// &amp;&amp; stops before index 1 is read.
 	/// </summary>
-	internal static unsafe int PathIsRoot(ao* p)
+	internal static unsafe int PathIsRoot(PathObject* p)
 	{
-		ao* p2 = (ao*)((byte*)p + 12);
+		PathObject* p2 = (PathObject*)((byte*)p + 12);
 		bool flag = '/' == SimpleStringGetAt((ag*)p2, 0) && '\0' == SimpleStringGetAt((ag*)p2, 1);
 		int result;
 		if (flag)
@@ -1380,7 +1380,7 @@ internal partial class Module1 {
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool ComPtrIsNotNull(int @null, aq* p)
+	internal static unsafe bool ComPtrIsNotNull(int @null, _com_ptr_t* p)
 	{
 		bool flag = @null != 0;
 		if (flag)

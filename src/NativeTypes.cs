@@ -119,7 +119,7 @@ internal struct cv
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 16)]
 [NativeCppClass]
-internal struct ao
+internal struct PathObject
 {
 }
 
@@ -128,7 +128,7 @@ internal struct ao
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 4)]
 [NativeCppClass]
-internal struct aq
+internal struct _com_ptr_t
 {
 }
 
@@ -407,7 +407,7 @@ namespace msclr.delegate_map.@internal
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct k
+	internal struct delegate_proxy_factory
 	{
 	}
 }

@@ -9,13 +9,13 @@ public unsafe class PathTests
 	/// <summary>
 	/// An object whose path CString sits at +12.
 	/// </summary>
-	private static ao* PathObject(string path)
+	private static PathObject* NewPathObject(string path)
 	{
 		byte* p = (byte*)Marshal.AllocHGlobal(24);
 		*(long*)(p + 8) = *(long*)(p + 16) = 0;
 		Module1.StringConstruct((CString*)(p + 12));
 		Native.Assign((CString*)(p + 12), path);
-		return (ao*)p;
+		return (PathObject*)p;
 	}
 
 	[Theory]
@@ -26,7 +26,7 @@ public unsafe class PathTests
 	[InlineData("/", "/", 0)]
 	public void RemoveLastSegmentCutsAtTheLastSlashAfterTheRoot(string path, string expected, int removed)
 	{
-		ao* p = PathObject(path);
+		PathObject* p = NewPathObject(path);
 		Assert.Equal(removed, Module1.PathRemoveLastSegment(p));
 		Assert.Equal(expected, Native.Text((byte*)p + 12));
 		Assert.Equal(expected.Length, Native.Length((byte*)p + 12));
@@ -38,7 +38,7 @@ public unsafe class PathTests
 	[InlineData("", 0)]
 	public void IsRootOnlyForASingleSlash(string path, int root)
 	{
-		Assert.Equal(root, Module1.PathIsRoot(PathObject(path)));
+		Assert.Equal(root, Module1.PathIsRoot(NewPathObject(path)));
 	}
 
 	[Fact]
@@ -191,9 +191,9 @@ public unsafe class SmallHelperTests
 	public void ComPtrIsNotNullReadsThePointerAndRaisesForNonZero()
 	{
 		int* pointer = stackalloc int[] { 5, 0 };
-		Assert.True(Module1.ComPtrIsNotNull(0, (aq*)pointer));
-		Assert.False(Module1.ComPtrIsNotNull(0, (aq*)(pointer + 1)));
-		Assert.Throws<NullReferenceException>(() => Module1.ComPtrIsNotNull(1, (aq*)pointer));
+		Assert.True(Module1.ComPtrIsNotNull(0, (_com_ptr_t*)pointer));
+		Assert.False(Module1.ComPtrIsNotNull(0, (_com_ptr_t*)(pointer + 1)));
+		Assert.Throws<NullReferenceException>(() => Module1.ComPtrIsNotNull(1, (_com_ptr_t*)pointer));
 	}
 
 	[Fact]
